@@ -1,0 +1,9 @@
+namespace Evvivia.Models.Vpn.Enums;
+
+public enum ConnectionStatus
+{
+    Disconnected,
+    Connecting,
+    Connected,
+    Failed
+}
