@@ -26,6 +26,9 @@ using Serilog;
 
 namespace Evvivia.Services.OpenVpnManager;
 
+// Evvivia.Services.Process is a namespace, so the type is named here for this file.
+using Process = System.Diagnostics.Process;
+
 public class OpenVpnManagerService : IOpenVpnManagerService
 {
     #region Global Variables
