@@ -22,11 +22,11 @@ using Evvivia.Configuration.Vpn;
 using Evvivia.Constants;
 using Evvivia.Infrastructure.Exceptions;
 using Evvivia.Infrastructure.Exceptions.Api;
-using Evvivia.Infrastructure.Extensions;
 using Evvivia.Modules.Updater.Views;
 using Evvivia.Modules.Vpn.Authorization.Views;
 using Evvivia.Modules.Vpn.GeneralSettings;
 using Evvivia.Modules.Vpn.KeyboardShortcuts;
+using Evvivia.Modules.Vpn.MainContent.ViewModels;
 using Evvivia.Modules.Vpn.MainContent.Views;
 using Evvivia.Modules.Vpn.News;
 using Evvivia.Modules.Vpn.Settings;
@@ -280,8 +280,10 @@ public partial class App : PrismApplication
         containerRegistry.RegisterInstance<IMapper>(Configuration.AutoMapperConfiguration.CreateMapper());
         containerRegistry.RegisterInstance(new FocusVisualStyleService());
         containerRegistry.RegisterInstance<ILocalizationSettings>(LocalizationSettings);
-        // The request service gets the API base address and the fixed string given here.
-        containerRegistry.RegisterInstance<IRequestService>(new RequestService(ApiUrl, "EvviviaSEC"));
+        // The request service gets the API base address and the fixed string given here. The
+        // EVVIVIA_API_URL environment variable points it at another API, such as the stand-in.
+        containerRegistry.RegisterInstance<IRequestService>(
+            new RequestService(Environment.GetEnvironmentVariable("EVVIVIA_API_URL") ?? ApiUrl, "EvviviaSEC"));
         containerRegistry.RegisterInstance<IDiscordRichPresenceHandler>(
             new DiscordRichPresenceHandler(ClientId, "JalveVia", ApplicationUri));
     }
@@ -295,6 +297,9 @@ public partial class App : PrismApplication
         containerRegistry.RegisterSingleton<UpdaterView>();
         containerRegistry.RegisterSingleton<LoginView>();
         containerRegistry.RegisterSingleton<MainContentView>();
+        // One main view model for the app's life: it reloads itself on NavigateToMainContentEvent,
+        // so a second one would answer the same events with stale state.
+        containerRegistry.RegisterSingleton<MainContentViewModel>();
     }
 
     /// <summary>

@@ -1,12 +1,9 @@
 /*
  * Stand-in for the tray icon library the program was written against, written from this program's
- * callers: the tray icon itself comes from H.NotifyIcon, and this adds the balloon call the main
- * window makes.
+ * callers. H.NotifyIcon serves the same XAML namespace ("http://www.hardcodet.net/taskbar") with its
+ * TaskbarIcon, so this adds only the balloon call the main window makes, and its icon enum.
  */
-using System.Windows.Markup;
 using H.NotifyIcon.Core;
-
-[assembly: XmlnsDefinition("http://www.hardcodet.net/taskbar", "Hardcodet.Wpf.TaskbarNotification")]
 
 namespace Hardcodet.Wpf.TaskbarNotification;
 
@@ -18,11 +15,12 @@ public enum BalloonIcon
     Error
 }
 
-public class TaskbarIcon : H.NotifyIcon.TaskbarIcon
+public static class TaskbarIconExtensions
 {
-    public void ShowBalloonTip(string title, string message, BalloonIcon symbol)
+    public static void ShowBalloonTip(this H.NotifyIcon.TaskbarIcon taskbarIcon, string title, string message,
+        BalloonIcon symbol)
     {
-        ShowNotification(title, message, symbol switch
+        taskbarIcon.ShowNotification(title, message, symbol switch
         {
             BalloonIcon.Info => NotificationIcon.Info,
             BalloonIcon.Warning => NotificationIcon.Warning,
