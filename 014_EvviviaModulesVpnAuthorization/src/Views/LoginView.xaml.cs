@@ -2,6 +2,7 @@
  * Sign-in window that passes the event aggregator to its base window and takes the Unity container
  * so it can resolve its view model on request.
  */
+using System.Windows;
 using Evvivia.Modules.Vpn.Authorization.ViewModels;
 using Evvivia.Themes.Windows.Controls;
 using Prism.Events;
@@ -28,5 +29,16 @@ public partial class LoginView : EvviviaMainWindow
     protected override object ResolveDataContext()
     {
         return _unityContainer.Resolve<LoginViewModel>();
+    }
+
+    /// <summary>
+    /// PasswordBox.Password cannot be bound, so each change is handed to the view model here.
+    /// </summary>
+    private void OnPasswordChanged(object sender, RoutedEventArgs e)
+    {
+        if (DataContext is LoginViewModel loginViewModel)
+        {
+            loginViewModel.Password = PasswordBox.Password;
+        }
     }
 }
