@@ -33,7 +33,8 @@ public static class ViewModelLocator
             return;
 
         Type viewType = view.GetType();
-        string viewModelName = viewType.FullName.Replace(".Views.", ".ViewModels.") + "ViewModel";
+        string viewName = viewType.FullName.Replace(".Views.", ".ViewModels.");
+        string viewModelName = viewName + (viewName.EndsWith("View") ? "Model" : "ViewModel");
         Type viewModelType = viewType.Assembly.GetType(viewModelName);
         if (viewModelType != null)
             view.DataContext = ContainerProvider.Resolve(viewModelType);

@@ -21,6 +21,8 @@ public partial class LoginView : EvviviaMainWindow
     {
         _unityContainer = unityContainer;
         InitializeComponent();
+        // Each showing gets a new view model with no password, so the box starts empty too.
+        DataContextChanged += (_, _) => PasswordBox.Clear();
     }
 
     /// <summary>
