@@ -8,17 +8,13 @@ using Evvivia.Models.Models;
 
 namespace Evvivia.Services.Settings.KeyboardShortcuts;
 
-public class KeyboardShortcutsSettings : ApplicationSettingsBase, IKeyboardShortcutsSettings
+public class KeyboardShortcutsSettings : SavedSettingsBase, IKeyboardShortcutsSettings
 {
     [UserScopedSetting]
     [SettingsSerializeAs(SettingsSerializeAs.Xml)]
     public List<KeyboardShortcut> KeyboardShortcuts
     {
         get => (List<KeyboardShortcut>)this[nameof(KeyboardShortcuts)];
-        set
-        {
-            this[nameof(KeyboardShortcuts)] = value;
-            Save();
-        }
+        set => SetAndSave(value);
     }
 }

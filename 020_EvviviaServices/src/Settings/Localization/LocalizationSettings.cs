@@ -8,18 +8,14 @@ using System.Configuration;
 
 namespace Evvivia.Services.Settings.Localization;
 
-public class LocalizationSettings : ApplicationSettingsBase, ILocalizationSettings
+public class LocalizationSettings : SavedSettingsBase, ILocalizationSettings
 {
     [UserScopedSetting]
     [DefaultSettingValue("en-US")]
     public string Culture
     {
         get => (string)this[nameof(Culture)];
-        set
-        {
-            this[nameof(Culture)] = value;
-            Save();
-        }
+        set => SetAndSave(value);
     }
 
     /// <summary>
@@ -30,10 +26,6 @@ public class LocalizationSettings : ApplicationSettingsBase, ILocalizationSettin
     public StringCollection Cultures
     {
         get => (StringCollection)this[nameof(Cultures)];
-        set
-        {
-            this[nameof(Cultures)] = value;
-            Save();
-        }
+        set => SetAndSave(value);
     }
 }

@@ -7,18 +7,14 @@ using Evvivia.Models.Enums;
 
 namespace Evvivia.Services.Settings.Vpn;
 
-public class VpnSettings : ApplicationSettingsBase, IVpnSettings
+public class VpnSettings : SavedSettingsBase, IVpnSettings
 {
     [UserScopedSetting]
     [DefaultSettingValue("Udp")]
     public Protocol SelectedProtocol
     {
         get => (Protocol)this[nameof(SelectedProtocol)];
-        set
-        {
-            this[nameof(SelectedProtocol)] = value;
-            Save();
-        }
+        set => SetAndSave(value);
     }
 
     [UserScopedSetting]
@@ -26,11 +22,7 @@ public class VpnSettings : ApplicationSettingsBase, IVpnSettings
     public bool Killswitch
     {
         get => (bool)this[nameof(Killswitch)];
-        set
-        {
-            this[nameof(Killswitch)] = value;
-            Save();
-        }
+        set => SetAndSave(value);
     }
 
     [UserScopedSetting]
@@ -38,11 +30,7 @@ public class VpnSettings : ApplicationSettingsBase, IVpnSettings
     public bool DiscordRichPresence
     {
         get => (bool)this[nameof(DiscordRichPresence)];
-        set
-        {
-            this[nameof(DiscordRichPresence)] = value;
-            Save();
-        }
+        set => SetAndSave(value);
     }
 
     [UserScopedSetting]
@@ -50,11 +38,7 @@ public class VpnSettings : ApplicationSettingsBase, IVpnSettings
     public bool ConnectOnStartup
     {
         get => (bool)this[nameof(ConnectOnStartup)];
-        set
-        {
-            this[nameof(ConnectOnStartup)] = value;
-            Save();
-        }
+        set => SetAndSave(value);
     }
 
     [UserScopedSetting]
@@ -62,11 +46,7 @@ public class VpnSettings : ApplicationSettingsBase, IVpnSettings
     public bool StreamerMode
     {
         get => (bool)this[nameof(StreamerMode)];
-        set
-        {
-            this[nameof(StreamerMode)] = value;
-            Save();
-        }
+        set => SetAndSave(value);
     }
 
     [UserScopedSetting]
@@ -74,11 +54,7 @@ public class VpnSettings : ApplicationSettingsBase, IVpnSettings
     public bool ConfirmDisconnect
     {
         get => (bool)this[nameof(ConfirmDisconnect)];
-        set
-        {
-            this[nameof(ConfirmDisconnect)] = value;
-            Save();
-        }
+        set => SetAndSave(value);
     }
 
     [UserScopedSetting]
@@ -86,10 +62,6 @@ public class VpnSettings : ApplicationSettingsBase, IVpnSettings
     public string LastSelectedServer
     {
         get => (string)this[nameof(LastSelectedServer)];
-        set
-        {
-            this[nameof(LastSelectedServer)] = value;
-            Save();
-        }
+        set => SetAndSave(value);
     }
 }

@@ -4,13 +4,14 @@
  * means none is saved. Reset comes from ApplicationSettingsBase.
  */
 using System.Configuration;
+using Evvivia.Services.Settings;
 using System.Windows;
 using System.Windows.Interop;
 using Evvivia.Services.Settings.Windows;
 
 namespace Evvivia.Services.Vpn.Settings.Window;
 
-public class VpnWindowSettings : ApplicationSettingsBase, IWindowSettings
+public class VpnWindowSettings : SavedSettingsBase, IWindowSettings
 {
     private System.Windows.Window? _window;
 
@@ -19,11 +20,7 @@ public class VpnWindowSettings : ApplicationSettingsBase, IWindowSettings
     public bool UpgradeRequired
     {
         get => (bool)this[nameof(UpgradeRequired)];
-        set
-        {
-            this[nameof(UpgradeRequired)] = value;
-            Save();
-        }
+        set => SetAndSave(value);
     }
 
     [UserScopedSetting]
