@@ -49,7 +49,7 @@ internal static class TestSetup
 
     public static async Task<T> Within<T>(this Task<T> task, int seconds = 10)
     {
-        Assert.Same(task, await Task.WhenAny(task, Task.Delay(TimeSpan.FromSeconds(seconds))));
+        if (await Task.WhenAny(task, Task.Delay(TimeSpan.FromSeconds(seconds))) != task) Assert.Fail($"No outcome within {seconds} s");
         return await task;
     }
 }
