@@ -22,6 +22,25 @@ public class VpnKeyboardShortcutsManagerService : IKeyboardShortcutsManagerServi
 {
     private const ModifierKeyCodes DefaultModifiers = ModifierKeyCodes.Control | ModifierKeyCodes.Alt;
 
+    private static readonly (KeyboardShortcutType Type, string Name, VirtualKeyCodes Key)[] Defaults =
+    {
+        (KeyboardShortcutType.Close, "Close", VirtualKeyCodes.Q),
+        (KeyboardShortcutType.Minimize, "Minimize", VirtualKeyCodes.M),
+        (KeyboardShortcutType.Connect, "Connect", VirtualKeyCodes.C),
+        (KeyboardShortcutType.Disconnect, "Disconnect", VirtualKeyCodes.D),
+        (KeyboardShortcutType.OpenServerSelector, "Open server selector", VirtualKeyCodes.S),
+        (KeyboardShortcutType.OpenLogFile, "Open log file", VirtualKeyCodes.L),
+        (KeyboardShortcutType.Logout, "Log out", VirtualKeyCodes.O),
+        (KeyboardShortcutType.Udp, "Use UDP", VirtualKeyCodes.U),
+        (KeyboardShortcutType.Tcp, "Use TCP", VirtualKeyCodes.T),
+        (KeyboardShortcutType.StreamerModeOn, "Streamer mode on", VirtualKeyCodes.D1),
+        (KeyboardShortcutType.StreamerModeOff, "Streamer mode off", VirtualKeyCodes.D2),
+        (KeyboardShortcutType.DiscordRichPresenceOn, "Discord status on", VirtualKeyCodes.D3),
+        (KeyboardShortcutType.DiscordRichPresenceOff, "Discord status off", VirtualKeyCodes.D4),
+        (KeyboardShortcutType.KillSwitchOn, "Kill switch on", VirtualKeyCodes.D5),
+        (KeyboardShortcutType.KillSwitchOff, "Kill switch off", VirtualKeyCodes.D6)
+    };
+
     private readonly IKeyboardShortcutsSettings _keyboardShortcutsSettings;
     private readonly IEventAggregator _eventAggregator;
     private readonly IKeyboardShortcutsPopupService _keyboardShortcutsPopupService;
@@ -142,73 +161,17 @@ public class VpnKeyboardShortcutsManagerService : IKeyboardShortcutsManagerServi
 
     private static List<KeyboardShortcut> CreateDefaultKeyboardShortcuts()
     {
-        return new List<KeyboardShortcut>
+        return Defaults.Select(shortcut => new KeyboardShortcut
         {
-            CreateDefault(KeyboardShortcutType.Close, VirtualKeyCodes.Q),
-            CreateDefault(KeyboardShortcutType.Minimize, VirtualKeyCodes.M),
-            CreateDefault(KeyboardShortcutType.Connect, VirtualKeyCodes.C),
-            CreateDefault(KeyboardShortcutType.Disconnect, VirtualKeyCodes.D),
-            CreateDefault(KeyboardShortcutType.OpenServerSelector, VirtualKeyCodes.S),
-            CreateDefault(KeyboardShortcutType.OpenLogFile, VirtualKeyCodes.L),
-            CreateDefault(KeyboardShortcutType.Logout, VirtualKeyCodes.O),
-            CreateDefault(KeyboardShortcutType.Udp, VirtualKeyCodes.U),
-            CreateDefault(KeyboardShortcutType.Tcp, VirtualKeyCodes.T),
-            CreateDefault(KeyboardShortcutType.StreamerModeOn, VirtualKeyCodes.D1),
-            CreateDefault(KeyboardShortcutType.StreamerModeOff, VirtualKeyCodes.D2),
-            CreateDefault(KeyboardShortcutType.DiscordRichPresenceOn, VirtualKeyCodes.D3),
-            CreateDefault(KeyboardShortcutType.DiscordRichPresenceOff, VirtualKeyCodes.D4),
-            CreateDefault(KeyboardShortcutType.KillSwitchOn, VirtualKeyCodes.D5),
-            CreateDefault(KeyboardShortcutType.KillSwitchOff, VirtualKeyCodes.D6)
-        };
-    }
-
-    private static KeyboardShortcut CreateDefault(KeyboardShortcutType type, VirtualKeyCodes key)
-    {
-        return new KeyboardShortcut
-        {
-            Type = type,
-            Name = GetDefaultName(type),
-            Key = key,
+            Type = shortcut.Type,
+            Name = shortcut.Name,
+            Key = shortcut.Key,
             Modifiers = DefaultModifiers
-        };
+        }).ToList();
     }
 
     private static string GetDefaultName(KeyboardShortcutType type)
     {
-        switch (type)
-        {
-            case KeyboardShortcutType.Close:
-                return "Close";
-            case KeyboardShortcutType.Minimize:
-                return "Minimize";
-            case KeyboardShortcutType.Connect:
-                return "Connect";
-            case KeyboardShortcutType.Disconnect:
-                return "Disconnect";
-            case KeyboardShortcutType.OpenServerSelector:
-                return "Open server selector";
-            case KeyboardShortcutType.OpenLogFile:
-                return "Open log file";
-            case KeyboardShortcutType.Logout:
-                return "Log out";
-            case KeyboardShortcutType.Udp:
-                return "Use UDP";
-            case KeyboardShortcutType.Tcp:
-                return "Use TCP";
-            case KeyboardShortcutType.StreamerModeOn:
-                return "Streamer mode on";
-            case KeyboardShortcutType.StreamerModeOff:
-                return "Streamer mode off";
-            case KeyboardShortcutType.DiscordRichPresenceOn:
-                return "Discord status on";
-            case KeyboardShortcutType.DiscordRichPresenceOff:
-                return "Discord status off";
-            case KeyboardShortcutType.KillSwitchOn:
-                return "Kill switch on";
-            case KeyboardShortcutType.KillSwitchOff:
-                return "Kill switch off";
-            default:
-                return type.ToString();
-        }
+        return Defaults.First(shortcut => shortcut.Type == type).Name;
     }
 }
