@@ -42,20 +42,9 @@ public class VpnAuthorizationService : IAuthorizationService
 
     public async Task<LoginResponseModel> Login(string email, string password)
     {
-        LoginResponseModel response;
-        try
-        {
-            response = await _requestService.PostAsync<LoginResponseModel>("auth/login",
-                new { email, password });
-        }
-        catch (HttpRequestException ex) when (ex.StatusCode == HttpStatusCode.Unauthorized)
-        {
-            throw new UnauthorizedAccessException("The email or password is wrong", ex);
-        }
-        catch (HttpRequestException ex) when (ex.StatusCode != null)
-        {
-            throw new InvalidApiResponseException(ex.Message);
-        }
+        LoginResponseModel response = await AskApi(
+            () => _requestService.PostAsync<LoginResponseModel>("auth/login", new { email, password }),
+            "The email or password is wrong");
 
         _requestService.SessionToken = response.Token;
         SaveSession(response);
@@ -86,19 +75,9 @@ public class VpnAuthorizationService : IAuthorizationService
 
         _requestService.SessionToken = saved.Token;
 
-        LoginResponseModel response;
-        try
-        {
-            response = await _requestService.GetAsync<LoginResponseModel>("auth/session");
-        }
-        catch (HttpRequestException ex) when (ex.StatusCode == HttpStatusCode.Unauthorized)
-        {
-            throw new UnauthorizedAccessException("The saved session token was refused", ex);
-        }
-        catch (HttpRequestException ex) when (ex.StatusCode != null)
-        {
-            throw new InvalidApiResponseException(ex.Message);
-        }
+        LoginResponseModel response = await AskApi(
+            () => _requestService.GetAsync<LoginResponseModel>("auth/session"),
+            "The saved session token was refused");
 
         WriteOpenVpnCredentials(response);
     }
@@ -106,6 +85,27 @@ public class VpnAuthorizationService : IAuthorizationService
     public async Task<IAppConfigResponseModel> GetAppConfig()
     {
         return await _requestService.GetAsync<AppConfigResponseModel>("app/config");
+    }
+
+    /// <summary>
+    /// A 401 becomes UnauthorizedAccessException; any other refusal becomes
+    /// InvalidApiResponseException with the API's message.
+    /// </summary>
+    private static async Task<LoginResponseModel> AskApi(Func<Task<LoginResponseModel>> request,
+        string unauthorizedMessage)
+    {
+        try
+        {
+            return await request();
+        }
+        catch (HttpRequestException ex) when (ex.StatusCode == HttpStatusCode.Unauthorized)
+        {
+            throw new UnauthorizedAccessException(unauthorizedMessage, ex);
+        }
+        catch (HttpRequestException ex) when (ex.StatusCode != null)
+        {
+            throw new InvalidApiResponseException(ex.Message);
+        }
     }
 
     private static void SaveSession(LoginResponseModel response)
