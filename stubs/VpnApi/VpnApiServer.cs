@@ -87,12 +87,12 @@ namespace Evvivia.Stubs.VpnApi
             app.MapGet("/vpn/servers/{config}/concurrents", (string config) =>
             {
                 var server = data.Servers.FirstOrDefault(s => s.Config == config);
-                return server == null ? Results.NotFound() : Results.Ok(new ConcurrentsResponse(server.Concurrents.Current, server.Concurrents.Total));
+                return server == null ? Results.NotFound() : Results.Ok(server.Concurrents);
             });
 
-            app.MapGet("/vpn/options", () => Results.Ok(data.Options.Select(o => new OptionResponse(o.Option, o.Value, o.TcpBlocked, o.UdpBlocked))));
+            app.MapGet("/vpn/options", () => Results.Ok(data.Options));
 
-            app.MapGet("/vpn/streams", () => Results.Ok(data.Streams.Select(s => new StreamResponse(s.Name, s.Sources))));
+            app.MapGet("/vpn/streams", () => Results.Ok(data.Streams));
 
             app.MapGet("/ip", (HttpContext context) =>
             {
@@ -146,9 +146,6 @@ namespace Evvivia.Stubs.VpnApi
         private sealed record ServerResponse(string Name, string Region, string CountryFull, string CountryAttribute, string Config,
             string ConHostname, int UdpPort, int TcpPingPort, bool Udp, bool Tcp, bool UsingTlsCrypt);
         private sealed record ConfigResponse(string Config);
-        private sealed record ConcurrentsResponse(int Current, int Total);
-        private sealed record OptionResponse(string Option, string Value, bool? TcpBlocked, bool? UdpBlocked);
-        private sealed record StreamResponse(string Name, List<string> Sources);
         private sealed record IpResponse(string Ip);
 
         private sealed record Session(string Token, UserData User, DateTime Expires);
@@ -159,7 +156,7 @@ namespace Evvivia.Stubs.VpnApi
             public string Password { get; set; }
         }
 
-        // The data file.
+        // The data file; options, streams and concurrents are served as they are read.
         private sealed class ApiData
         {
             public int SessionHours { get; set; }
