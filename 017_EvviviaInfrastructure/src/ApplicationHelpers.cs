@@ -8,7 +8,8 @@ namespace Evvivia.Infrastructure;
 public static class ApplicationHelpers
 {
     /// <summary>
-    /// Ends the process and waits until it has exited.
+    /// Ends the process and waits until it has exited. The wait has a time-out so that it does not also
+    /// wait for redirected output, whose reader thread may be the caller.
     /// </summary>
     public static void StopProgram(Process process)
     {
@@ -16,6 +17,6 @@ public static class ApplicationHelpers
             return;
 
         process.Kill();
-        process.WaitForExit();
+        process.WaitForExit(10000);
     }
 }

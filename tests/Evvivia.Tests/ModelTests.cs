@@ -1,5 +1,8 @@
 using System;
+using System.Diagnostics;
+using System.Threading;
 using System.Threading.Tasks;
+using Evvivia.Infrastructure;
 using Evvivia.Models;
 using Evvivia.Services.Authorization.Vpn;
 using Evvivia.Services.Http;
@@ -51,5 +54,19 @@ public class ModelTests
 
         Assert.Equal(isByteCount, message.IsByteCount);
         if (isByteCount) Assert.Equal((bytesIn, bytesOut), (message.Bandwidth().In, message.Bandwidth().Out));
+    }
+
+    [Fact]
+    public void Stopping_a_program_from_its_own_output_handler_returns_once_it_has_exited()
+    {
+        using var process = new Process { StartInfo = new ProcessStartInfo("/bin/sh", "-c \"echo line; sleep 30\"")
+            { RedirectStandardOutput = true, UseShellExecute = false } };
+        using var stopped = new ManualResetEventSlim();
+        process.OutputDataReceived += (_, _) => { ApplicationHelpers.StopProgram(process); stopped.Set(); };
+        process.Start();
+        process.BeginOutputReadLine();
+
+        Assert.True(stopped.Wait(TimeSpan.FromSeconds(5)));
+        Assert.True(process.HasExited);
     }
 }
