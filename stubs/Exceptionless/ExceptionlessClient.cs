@@ -1,7 +1,7 @@
 /*
  * Plain stand-in for the error-reporting client, written from this program's callers. It keeps the
  * settings the app sets and queues the error events logged through the Serilog sink below;
- * ProcessQueue empties the queue. Nothing is sent anywhere.
+ * ProcessQueue empties the queue. Startup starts nothing and nothing is sent anywhere.
  */
 using System.Collections.Concurrent;
 using Serilog;
@@ -17,11 +17,11 @@ public class ExceptionlessClient
 
     public ExceptionlessConfiguration Configuration { get; } = new();
 
-    public string ApiKey { get; private set; }
-
     public ConcurrentQueue<LogEvent> Queue { get; } = new();
 
-    public void Startup(string apiKey) => ApiKey = apiKey;
+    public void Startup(string apiKey)
+    {
+    }
 
     public void ProcessQueue() => Queue.Clear();
 }

@@ -1,7 +1,7 @@
 /*
  * Stand-in for the tray icon library the program was written against, written from this program's
  * callers. H.NotifyIcon serves the same XAML namespace ("http://www.hardcodet.net/taskbar") with its
- * TaskbarIcon, so this adds only the balloon call the main window makes, and its icon enum.
+ * TaskbarIcon, so this adds only the balloon call the main window makes, and the one icon it uses.
  */
 using H.NotifyIcon.Core;
 
@@ -9,10 +9,7 @@ namespace Hardcodet.Wpf.TaskbarNotification;
 
 public enum BalloonIcon
 {
-    None,
-    Info,
-    Warning,
-    Error
+    Info
 }
 
 public static class TaskbarIconExtensions
@@ -20,12 +17,6 @@ public static class TaskbarIconExtensions
     public static void ShowBalloonTip(this H.NotifyIcon.TaskbarIcon taskbarIcon, string title, string message,
         BalloonIcon symbol)
     {
-        taskbarIcon.ShowNotification(title, message, symbol switch
-        {
-            BalloonIcon.Info => NotificationIcon.Info,
-            BalloonIcon.Warning => NotificationIcon.Warning,
-            BalloonIcon.Error => NotificationIcon.Error,
-            _ => NotificationIcon.None
-        });
+        taskbarIcon.ShowNotification(title, message, NotificationIcon.Info);
     }
 }

@@ -3,7 +3,6 @@ using System;
 using System.Collections.Generic;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace Prism.Events;
 
@@ -11,13 +10,7 @@ namespace Prism.Events;
 public enum ThreadOption
 {
     PublisherThread,
-    UIThread,
-    BackgroundThread
-}
-
-/// <summary>Returned by Subscribe; carries nothing.</summary>
-public class SubscriptionToken
-{
+    UIThread
 }
 
 public interface IEventAggregator
@@ -57,12 +50,11 @@ public abstract class EventBase
     /// <summary>The UI context given by the aggregator; null means UIThread subscribers run inline.</summary>
     internal SynchronizationContext SynchronizationContext { get; set; }
 
-    private protected SubscriptionToken AddSubscription(Delegate action, ThreadOption threadOption)
+    private protected void AddSubscription(Delegate action, ThreadOption threadOption)
     {
         var subscription = new Subscription(action, threadOption);
         lock (_subscriptions)
             _subscriptions.Add(subscription);
-        return subscription.Token;
     }
 
     /// <summary>Snapshots the live subscribers (dropping dead ones), then calls each in subscription order.</summary>
@@ -86,18 +78,10 @@ public abstract class EventBase
 
         foreach (var (action, threadOption) in live)
         {
-            switch (threadOption)
-            {
-                case ThreadOption.UIThread when SynchronizationContext != null:
-                    SynchronizationContext.Post(_ => invoke(action), null);
-                    break;
-                case ThreadOption.BackgroundThread:
-                    Task.Run(() => invoke(action));
-                    break;
-                default:
-                    invoke(action);
-                    break;
-            }
+            if (threadOption == ThreadOption.UIThread && SynchronizationContext != null)
+                SynchronizationContext.Post(_ => invoke(action), null);
+            else
+                invoke(action);
         }
     }
 
@@ -111,12 +95,9 @@ public abstract class EventBase
             _target = action.Target == null ? null : new WeakReference(action.Target);
             _method = action.Method;
             ThreadOption = threadOption;
-            Token = new SubscriptionToken();
         }
 
         public ThreadOption ThreadOption { get; }
-
-        public SubscriptionToken Token { get; }
 
         /// <summary>Rebuilds the delegate, or returns null when its target has been collected.</summary>
         public Delegate CreateDelegate(Type delegateType)
@@ -133,14 +114,14 @@ public abstract class EventBase
 /// <summary>An event without payload.</summary>
 public class PubSubEvent : EventBase
 {
-    public SubscriptionToken Subscribe(Action action)
+    public void Subscribe(Action action)
     {
-        return Subscribe(action, ThreadOption.PublisherThread);
+        Subscribe(action, ThreadOption.PublisherThread);
     }
 
-    public SubscriptionToken Subscribe(Action action, ThreadOption threadOption)
+    public void Subscribe(Action action, ThreadOption threadOption)
     {
-        return AddSubscription(action, threadOption);
+        AddSubscription(action, threadOption);
     }
 
     public void Publish()
@@ -152,14 +133,14 @@ public class PubSubEvent : EventBase
 /// <summary>An event carrying a payload of type TPayload.</summary>
 public class PubSubEvent<TPayload> : EventBase
 {
-    public SubscriptionToken Subscribe(Action<TPayload> action)
+    public void Subscribe(Action<TPayload> action)
     {
-        return Subscribe(action, ThreadOption.PublisherThread);
+        Subscribe(action, ThreadOption.PublisherThread);
     }
 
-    public SubscriptionToken Subscribe(Action<TPayload> action, ThreadOption threadOption)
+    public void Subscribe(Action<TPayload> action, ThreadOption threadOption)
     {
-        return AddSubscription(action, threadOption);
+        AddSubscription(action, threadOption);
     }
 
     public void Publish(TPayload payload)

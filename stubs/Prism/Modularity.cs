@@ -15,8 +15,7 @@ public interface IModule
 
 public enum InitializationMode
 {
-    WhenAvailable,
-    OnDemand
+    WhenAvailable
 }
 
 public interface IModuleCatalog
@@ -27,14 +26,14 @@ public interface IModuleCatalog
 /// <summary>The modules added by the application, in the order they were added.</summary>
 public class ModuleCatalog : IModuleCatalog
 {
-    private readonly List<(Type ModuleType, InitializationMode Mode)> _modules = new List<(Type, InitializationMode)>();
+    private readonly List<Type> _modules = new List<Type>();
 
     /// <summary>Read by PrismApplication when it initializes the modules.</summary>
-    internal IReadOnlyList<(Type ModuleType, InitializationMode Mode)> Modules => _modules;
+    internal IReadOnlyList<Type> Modules => _modules;
 
     public IModuleCatalog AddModule<T>(InitializationMode mode) where T : IModule
     {
-        _modules.Add((typeof(T), mode));
+        _modules.Add(typeof(T));
         return this;
     }
 }

@@ -36,10 +36,6 @@ public abstract class PrismApplication : Application
         _containerExtension.RegisterInstance<IEventAggregator>(new EventAggregator());
         _containerExtension.RegisterInstance<IRegionManager>(new RegionManager());
         _containerExtension.RegisterInstance<IDialogService>(new DialogService());
-        _containerExtension.RegisterInstance<IContainerProvider>(_containerExtension);
-        _containerExtension.RegisterInstance<IContainerRegistry>(_containerExtension);
-        _containerExtension.RegisterInstance<Application>(this);
-        _containerExtension.Instance.RegisterInstance(GetType(), this);
 
         RegionManager.ContainerProvider = _containerExtension;
         ViewModelLocator.ContainerProvider = _containerExtension;
@@ -58,11 +54,8 @@ public abstract class PrismApplication : Application
             shell.Show();
         }
 
-        foreach (var (moduleType, mode) in _moduleCatalog.Modules)
+        foreach (Type moduleType in _moduleCatalog.Modules)
         {
-            if (mode != InitializationMode.WhenAvailable)
-                continue;
-
             var module = (IModule)_containerExtension.Resolve(moduleType);
             module.RegisterTypes(_containerExtension);
             module.OnInitialized(_containerExtension);

@@ -4,4 +4,3 @@ using System.Windows.Markup;
 [assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Regions")]
 [assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Mvvm")]
 [assembly: XmlnsDefinition("http://prismlibrary.com/", "Prism.Unity")]
-[assembly: XmlnsPrefix("http://prismlibrary.com/", "prism")]
