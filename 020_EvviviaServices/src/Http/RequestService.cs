@@ -17,7 +17,7 @@ namespace Evvivia.Services.Http;
 
 public class RequestService : IRequestService
 {
-    private static readonly JsonSerializerOptions _jsonOptions = new(JsonSerializerDefaults.Web)
+    private static readonly JsonSerializerOptions JsonOptions = new(JsonSerializerDefaults.Web)
     {
         Converters = { new JsonStringEnumConverter() }
     };
@@ -51,7 +51,7 @@ public class RequestService : IRequestService
     {
         return SendAsync<T>(new HttpRequestMessage(HttpMethod.Post, path)
         {
-            Content = JsonContent.Create(body, options: _jsonOptions)
+            Content = JsonContent.Create(body, options: JsonOptions)
         });
     }
 
@@ -71,7 +71,7 @@ public class RequestService : IRequestService
                 throw new HttpRequestException(message, null, response.StatusCode);
             }
 
-            return await response.Content.ReadFromJsonAsync<T>(_jsonOptions);
+            return await response.Content.ReadFromJsonAsync<T>(JsonOptions);
         }
     }
 

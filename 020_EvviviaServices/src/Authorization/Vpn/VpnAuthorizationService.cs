@@ -27,7 +27,7 @@ public class VpnAuthorizationService : IAuthorizationService
     /// The session file holds only the token and the expiry; the credential properties are left
     /// null and therefore not written.
     /// </summary>
-    private static readonly JsonSerializerOptions _sessionFileOptions = new(JsonSerializerDefaults.Web)
+    private static readonly JsonSerializerOptions SessionFileOptions = new(JsonSerializerDefaults.Web)
     {
         DefaultIgnoreCondition = JsonIgnoreCondition.WhenWritingNull,
         WriteIndented = true
@@ -66,7 +66,7 @@ public class VpnAuthorizationService : IAuthorizationService
         }
 
         LoginResponseModel saved = JsonSerializer.Deserialize<LoginResponseModel>(
-            await File.ReadAllTextAsync(VpnConfiguration.SessionFilePath), _sessionFileOptions);
+            await File.ReadAllTextAsync(VpnConfiguration.SessionFilePath), SessionFileOptions);
 
         if (saved.Expires.ToUniversalTime() <= DateTime.UtcNow)
         {
@@ -117,7 +117,7 @@ public class VpnAuthorizationService : IAuthorizationService
         };
 
         Directory.CreateDirectory(Path.GetDirectoryName(VpnConfiguration.SessionFilePath));
-        File.WriteAllText(VpnConfiguration.SessionFilePath, JsonSerializer.Serialize(session, _sessionFileOptions));
+        File.WriteAllText(VpnConfiguration.SessionFilePath, JsonSerializer.Serialize(session, SessionFileOptions));
     }
 
     private static void WriteOpenVpnCredentials(LoginResponseModel response)
