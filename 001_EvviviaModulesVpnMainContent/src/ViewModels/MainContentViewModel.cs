@@ -107,7 +107,8 @@ public class MainContentViewModel : BindableBase
     private CancellationTokenSource _killswitchCancellationToken;
     /// <summary>
     /// OnMainContentLoaded recreates this source and the next one, and Destroy cancels both.
-    /// LatencyTask and ResolveIpAddress read them on every loop pass.
+    /// LatencyTask and ResolveIpAddress keep the one present when they start and read it on every
+    /// loop pass.
     /// </summary>
     private CancellationTokenSource _latencyTaskCancellationToken;
     private CancellationTokenSource _ipAddressCancellationToken;
@@ -279,17 +280,19 @@ public class MainContentViewModel : BindableBase
     }
 
     /// <summary>
-    /// Shortcuts use the same guards as the button. Connect runs only when CanConnect passes,
-    /// Disconnect only while Connected or Connecting, and any other shortcut type is ignored.
+    /// Shortcuts use the same guards as the button. Connect runs only when CanConnect passes and no
+    /// connection is up or under way, and goes through ConnectDisconnect for its exception
+    /// handling; Disconnect only while Connected or Connecting, and any other shortcut type is
+    /// ignored.
     /// </summary>
     private async void ExecuteKeyboardShortcut(Evvivia.Models.Enums.KeyboardShortcutType keyboardShortcutType)
     {
         switch (keyboardShortcutType)
         {
             case Evvivia.Models.Enums.KeyboardShortcutType.Connect:
-                if (CanConnect())
+                if (CanConnect() && !CanDisconnect())
                 {
-                    await Connect();
+                    await ConnectDisconnect();
                 }
                 break;
             case Evvivia.Models.Enums.KeyboardShortcutType.Disconnect:
@@ -310,8 +313,9 @@ public class MainContentViewModel : BindableBase
         // appends.
         VpnServers.Clear();
         _discordService.IdlePresence();
-        // Fresh sources are needed because both loops check them on every pass, and a source
-        // already cancelled by Destroy would stop them at once.
+        // Stops the loops of an earlier load. Each loop keeps the source it started with, so the
+        // fresh sources below belong to the new loops alone.
+        Destroy();
         _latencyTaskCancellationToken = new CancellationTokenSource();
         _ipAddressCancellationToken = new CancellationTokenSource();
         // Dispatch this to another thread so we're not blocking the UI
@@ -395,8 +399,9 @@ public class MainContentViewModel : BindableBase
         // Discord
         _discordService.IdlePresence();
 
-        // Kill switch
-        if (_vpnSettings.Killswitch && _killswitchCancellationToken != null)
+        // Kill switch; cancelled whatever the setting is now, since it may have been turned off
+        // while the loop ran.
+        if (_killswitchCancellationToken != null)
         {
             _killswitchCancellationToken.Cancel();
         }
@@ -423,7 +428,8 @@ public class MainContentViewModel : BindableBase
     /// </summary>
     private async void LatencyTask()
     {
-        while (!_latencyTaskCancellationToken.IsCancellationRequested)
+        CancellationTokenSource cancellationToken = _latencyTaskCancellationToken;
+        while (!cancellationToken.IsCancellationRequested)
         {
             // If we're not connected, we'll ping all the servers
             if (ConnectionStatus == ConnectionStatus.Disconnected)
@@ -573,7 +579,8 @@ public class MainContentViewModel : BindableBase
     private async void ResolveIpAddress()
     {
         // Resolve public IP address of this machine
-        while (!_ipAddressCancellationToken.IsCancellationRequested)
+        CancellationTokenSource cancellationToken = _ipAddressCancellationToken;
+        while (!cancellationToken.IsCancellationRequested)
         {
             IPAddress ip = await _sessionService.ResolveIp();
             if (ip != null)
@@ -1115,6 +1122,7 @@ public class MainContentViewModel : BindableBase
     /// <summary>
     /// Runs on ShutdownApplicationEvent. The null checks cover a shutdown before any load created
     /// the sources, and the kill-switch and connect sources are left to their own paths.
+    /// OnMainContentLoaded also runs it first, to stop the loops of an earlier load.
     /// </summary>
     public void Destroy()
     {
