@@ -54,6 +54,12 @@ namespace Evvivia.Themes.Tables.Controls {
                 e.ClipboardRowContent.Clear();
                 e.ClipboardRowContent.AddRange(result);
             } else {
+                // Other selected rows add nothing, so only the current cell's row is copied.
+                if (!Equals(e.Item, CurrentCell.Item)) {
+                    e.ClipboardRowContent.Clear();
+                    return;
+                }
+
                 // If the current cell does not show a TextBlock, a warning is logged and the row
                 // content goes out unchanged.
                 if (CurrentCell.Column?.GetCellContent(CurrentCell.Item) is not TextBlock currentCellContent) {
@@ -102,10 +108,14 @@ namespace Evvivia.Themes.Tables.Controls {
         protected override void OnPreviewMouseDown(MouseButtonEventArgs e) {
             DataGridRow dataGridRow = VisualTreeHelper.FindParent<DataGridRow>(e.OriginalSource as DependencyObject);
 
-            if (dataGridRow != null) {
-                // A press anywhere in a row toggles that row's selection and is marked handled, so
-                // the grid's own click selection does not run for row clicks.
+            if (dataGridRow != null && e.ChangedButton == MouseButton.Left) {
+                // A left press anywhere in a row toggles that row's selection and is marked handled,
+                // so the grid's own click selection does not run for row clicks; the pressed cell
+                // becomes CurrentCell, which a later cell copy reads. The right button goes on to
+                // OnMouseRightButtonDown.
                 dataGridRow.IsSelected = !dataGridRow.IsSelected;
+                DataGridCell dataGridCell = VisualTreeHelper.FindParent<DataGridCell>(e.OriginalSource as DependencyObject);
+                if(dataGridCell != null) CurrentCell = new DataGridCellInfo(dataGridCell.DataContext, dataGridCell.Column);
                 e.Handled = true;
             } else {
                 base.OnPreviewMouseDown(e);
