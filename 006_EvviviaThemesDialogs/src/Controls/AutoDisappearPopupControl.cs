@@ -61,14 +61,20 @@ public abstract class AutoDisappearPopupControl : Control, IDisposable
 
     private void OnAutoDisappearTimerElapsed(object? sender, System.Timers.ElapsedEventArgs e)
     {
-        Dispose();
-
-        _dispatcherService.InvokeAsync(() => IsControlVisible = false, DispatcherPriority.Normal);
+        // Checked on the UI thread, where Show and Hide run: a late callback of a timer that a
+        // newer Show replaced or stopped leaves that show alone.
+        _dispatcherService.InvokeAsync(() =>
+        {
+            if (sender != _autoDisappearTimer) return;
+            Dispose();
+            IsControlVisible = false;
+        }, DispatcherPriority.Normal);
     }
 
     public void Dispose()
     {
         _autoDisappearTimer?.Stop();
         _autoDisappearTimer?.Dispose();
+        _autoDisappearTimer = null;
     }
 }

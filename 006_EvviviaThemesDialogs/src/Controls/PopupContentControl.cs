@@ -30,6 +30,8 @@ public class PopupContentControl : ContentControl
 
     public PopupContentControl()
     {
+        // Each instance gets its own collection; the metadata default would be shared by all.
+        Children = new ObservableCollection<FrameworkElement>();
         // Subscribes to the collection present at construction, so a collection assigned later
         // through Children is not watched here.
         Children.CollectionChanged += ChildrenOnCollectionChanged;
