@@ -98,6 +98,10 @@ public class ConnectionLabel : Control
     {
         _timer = new DispatcherTimer { Interval = TimeSpan.FromSeconds(1) };
         _timer.Tick += OnTimerTick;
+        // A running timer is held by the dispatcher, so it stops while the control is out of the
+        // tree and goes on counting when it comes back still connected.
+        Unloaded += (_, _) => _timer.Stop();
+        Loaded += (_, _) => { if (IsConnected) _timer.Start(); };
     }
 
     public Geometry Geometry

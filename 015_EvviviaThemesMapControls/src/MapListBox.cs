@@ -58,6 +58,8 @@ namespace Evvivia.Themes.Map.Controls
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            // Fills once: a later Loaded, after an unload, finds the countries already there.
+            Loaded -= OnLoaded;
             // Each add is queued as its own dispatcher operation at Loaded priority. The
             // collection therefore grows one item at a time, and higher-priority work such as
             // rendering can run between adds.
