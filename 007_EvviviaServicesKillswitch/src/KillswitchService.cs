@@ -45,7 +45,7 @@ public class KillswitchService : IKillswitchService
     private ManagementObjectCollection GetNetworkAdapters()
     {
         var query = new ObjectQuery(NetworkAdaptersQuery);
-        var searcher = new ManagementObjectSearcher(query);
+        using var searcher = new ManagementObjectSearcher(query);
 
         var collection = searcher.Get();
 
@@ -59,8 +59,10 @@ public class KillswitchService : IKillswitchService
     /// </summary>
     private void IterateAdapters(bool enable)
     {
-        foreach (ManagementObject networkAdapter in GetNetworkAdapters())
+        using ManagementObjectCollection networkAdapters = GetNetworkAdapters();
+        foreach (ManagementObject networkAdapter in networkAdapters)
         {
+            using ManagementObject adapter = networkAdapter;
             var adapterEnabled = networkAdapter["NetEnabled"];
             var adapterStatus = networkAdapter["NetConnectionStatus"];
 

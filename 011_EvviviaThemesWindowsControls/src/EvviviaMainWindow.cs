@@ -1,7 +1,7 @@
 /*
  * Base for the application's main window. Closing it publishes a shutdown event through Prism's
  * event aggregator, and it can be hidden and later shown again with a freshly resolved data
- * context.
+ * context. A close that a Closing handler cancels publishes nothing.
  */
 using System.ComponentModel;
 using System.Windows;
@@ -21,7 +21,7 @@ namespace Evvivia.Themes.Windows.Controls {
 
         protected override void OnClosing(CancelEventArgs e) {
             base.OnClosing(e);
-            EventAggregator.GetEvent<ShutdownApplicationEvent>().Publish();
+            if (!e.Cancel) EventAggregator.GetEvent<ShutdownApplicationEvent>().Publish();
         }
 
         public void HideWindow() {

@@ -230,16 +230,20 @@ public class OpenVpnManagerService : IOpenVpnManagerService
             try
             {
                 SendSignal(Signal.Term);
-                if (_openVpnManagementClient != null)
-                {
-                    _openVpnManagementClient.Dispose();
-                }
-                _openVpnManagementClient = null;
                 Serilog.Log.Information("Sent kill message to OpenVPN");
             }
             catch (Exception ex)
             {
                 Serilog.Log.Warning(ex, "Failed politely exiting OpenVPN with SIGTERM");
+            }
+            finally
+            {
+                // Released on a broken socket too, so the next boot connects a new client.
+                if (_openVpnManagementClient != null)
+                {
+                    _openVpnManagementClient.Dispose();
+                }
+                _openVpnManagementClient = null;
             }
         }
         try
@@ -390,6 +394,7 @@ public class OpenVpnManagerService : IOpenVpnManagerService
         {
             // signal any existing openvpn.exe instances (started on previous run) to shutdown.
             handle.Set();
+            handle.Dispose();
         }
 
         try
@@ -402,6 +407,14 @@ public class OpenVpnManagerService : IOpenVpnManagerService
         catch (Exception ex)
         {
             Serilog.Log.Warning(ex, "Failed stopping OpenVPN process on boot");
+        }
+
+        // The previous run's process has been stopped above; its handles and handlers go with it.
+        if (_openVpnProcess != null)
+        {
+            _openVpnProcess.OutputDataReceived -= Prc_OutputDataReceived;
+            _openVpnProcess.ErrorDataReceived -= Prc_ErrorDataReceived;
+            _openVpnProcess.Dispose();
         }
 
         _openVpnProcess = new Process();
