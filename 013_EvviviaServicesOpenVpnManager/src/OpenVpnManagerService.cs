@@ -332,7 +332,8 @@ public class OpenVpnManagerService : IOpenVpnManagerService
         }
 
         var fullCredentialsPath = Path.Join(VpnConfiguration.DataDirectory, "credentials.acc");
-        var commandLine = $"--client --remote {server.ConHostname} {server.UdpPort} --management 127.0.0.1 {_managementPort} --auth-user-pass {fullCredentialsPath} --proto {protocolName} --ca data\\{server.Config}.ca --cert data\\{server.Config}.crt --key data\\{server.Config}.key";
+        // Quoted: the path lies under the user's profile, whose name may hold a space.
+        var commandLine = $"--client --remote {server.ConHostname} {server.UdpPort} --management 127.0.0.1 {_managementPort} --auth-user-pass \"{fullCredentialsPath}\" --proto {protocolName} --ca data\\{server.Config}.ca --cert data\\{server.Config}.crt --key data\\{server.Config}.key";
         // TLS stuff
         if (server.UsingTlsCrypt)
         {
