@@ -1,13 +1,12 @@
 /*
- * The countries the map knows, named as MapListBox.Methods.cs names them. Нет is the empty value
- * that clears the map selection; NotAvailable is the same value under the name the main screen uses.
+ * The countries the map knows, named as MapListBox.Countries.cs names them. Нет is the empty value
+ * that clears the map selection.
  */
 namespace Evvivia.Models.Enums;
 
 public enum CountryAttribute
 {
     Нет,
-    NotAvailable = Нет,
     Афганистан,
     Ангола,
     Албания,

@@ -332,7 +332,7 @@ public class MainContentViewModel : BindableBase
         {
             ConnectionStatus = ConnectionStatus.Connected;
             // Highlights the connected server's country on the map; OnVpnDisconnected resets it to
-            // NotAvailable.
+            // Нет.
             MapListBox.SelectCountry(SelectedVpnServer.CountryAttribute);
             // Presence shows the server name with a start timestamp and a small image keyed by the
             // lowercase country attribute name.
@@ -371,7 +371,7 @@ public class MainContentViewModel : BindableBase
         _dispatcherService.Invoke(() =>
         {
             ConnectionStatus = ConnectionStatus.Disconnected;
-            MapListBox.SelectCountry(CountryAttribute.NotAvailable);
+            MapListBox.SelectCountry(CountryAttribute.Нет);
             HandleVpnCleanup();
         }, DispatcherPriority.Normal);
     }
