@@ -73,10 +73,10 @@ public class OpenVpnManagerService : IOpenVpnManagerService
         _eventAggregator.GetEvent<VpnConnectedEvent>().Subscribe(OnVpnConnected);
         _eventAggregator.GetEvent<CancelVpnEvent>().Subscribe(Destroy);
         _eventAggregator.GetEvent<ShutdownApplicationEvent>().Subscribe(Destroy);
-        _eventAggregator.GetEvent<ManagementMessageReceivedEvent>().Subscribe(ParseManagamentMessage);
+        _eventAggregator.GetEvent<ManagementMessageReceivedEvent>().Subscribe(ParseManagementMessage);
     }
 
-    private void ParseManagamentMessage(ManagementMessageModel message)
+    private void ParseManagementMessage(ManagementMessageModel message)
     {
         Serilog.Log.Debug(message.ToString());
     }
@@ -91,7 +91,7 @@ public class OpenVpnManagerService : IOpenVpnManagerService
         _isRunning = false;
     }
 
-    private void OnVpnFailed(string obj)
+    private void OnVpnFailed(string message)
     {
         _isRunning = false;
         _eventAggregator.GetEvent<CancelVpnEvent>().Publish();
@@ -99,7 +99,7 @@ public class OpenVpnManagerService : IOpenVpnManagerService
 
     public bool IsRunning()
     {
-        return (_isRunning);
+        return _isRunning;
     }
 
     private void Prc_ErrorDataReceived(object sender, DataReceivedEventArgs e)
@@ -130,7 +130,7 @@ public class OpenVpnManagerService : IOpenVpnManagerService
                     {
                         _openVpnManagementMessageListenerToken = new CancellationTokenSource();
                         var taskFactory = new TaskFactory();
-                        var task = taskFactory.StartNew(ManagementMessageListener, _openVpnManagementMessageListenerToken.Token, TaskCreationOptions.LongRunning)
+                        taskFactory.StartNew(ManagementMessageListener, _openVpnManagementMessageListenerToken.Token, TaskCreationOptions.LongRunning)
                             .ContinueWith(CleanupManagementListener, TaskContinuationOptions.LongRunning);
                     }
                     else
@@ -153,7 +153,7 @@ public class OpenVpnManagerService : IOpenVpnManagerService
             _eventAggregator.GetEvent<VpnFailedEvent>().Publish(Evvivia.Resources.Resources.OpenVpnTapNotFound);
             return;
         }
-        else if (line.Contains("VERIFY ERROR") || line.Contains("--ca fails with ") || line.Contains("OpenSSL: error") || line.Contains("Exiting due to fatal error") || line.Contains("Exiting due to fatal error"))
+        else if (line.Contains("VERIFY ERROR") || line.Contains("--ca fails with ") || line.Contains("OpenSSL: error") || line.Contains("Exiting due to fatal error"))
         {
             Serilog.Log.Error(line);
             _eventAggregator.GetEvent<VpnFailedEvent>().Publish(Evvivia.Resources.Resources.OpenVpnGenericError);
@@ -189,13 +189,13 @@ public class OpenVpnManagerService : IOpenVpnManagerService
 
     private void ManagementMessageListener(object arg)
     {
-        using StreamReader _reader = new StreamReader(_openVpnManagementClient.GetStream());
+        using StreamReader reader = new StreamReader(_openVpnManagementClient.GetStream());
         while (!_openVpnManagementMessageListenerToken.IsCancellationRequested)
         {
             var line = "";
             try
             {
-                line = _reader.ReadLine();
+                line = reader.ReadLine();
             }
             catch (Exception)
             {

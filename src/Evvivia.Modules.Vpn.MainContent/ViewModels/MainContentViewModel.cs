@@ -358,7 +358,7 @@ public class MainContentViewModel : BindableBase
 
             // Tray balloon naming the server, with the info icon.
             _eventAggregator.GetEvent<ShowBalloonTipEvent>()
-                .Publish(new BalloonNotification($"Connected to " + SelectedVpnServer.Name, BalloonIcon.Info));
+                .Publish(new BalloonNotification($"Connected to {SelectedVpnServer.Name}", BalloonIcon.Info));
         }, DispatcherPriority.Normal);
     }
 
@@ -1034,30 +1034,30 @@ public class MainContentViewModel : BindableBase
     private bool FilterVpnRegions(object item)
     {
         // Items that are not servers are hidden.
-        if (item is not ServerModel region)
+        if (item is not ServerModel server)
             return false;
 
         // No filter
         if (string.IsNullOrEmpty(Filter))
         {
-            region.IsExpanded = false;
+            server.IsExpanded = false;
             return true;
         }
 
         // Filter is set, search by region name
-        bool regionFilter = region.Region.Contains(Filter, StringComparison.InvariantCultureIgnoreCase);
+        bool regionFilter = server.Region.Contains(Filter, StringComparison.InvariantCultureIgnoreCase);
         if (regionFilter)
         {
-            region.IsExpanded = false;
+            server.IsExpanded = false;
             return true;
         }
 
         // Filter is set, search by server name
-        bool serverFilter = region.Name.Contains(Filter, StringComparison.InvariantCultureIgnoreCase);
+        bool serverFilter = server.Name.Contains(Filter, StringComparison.InvariantCultureIgnoreCase);
         if (!serverFilter)
             return false;
 
-        region.IsExpanded = true;
+        server.IsExpanded = true;
         return true;
     }
 
@@ -1168,8 +1168,6 @@ public class MainContentViewModel : BindableBase
 
     private void NotifyIconClick()
     {
-        Visibility windowsVisibility = Application.Current.MainWindow.Visibility;
-
         // Logic to maximize/minimize on tray icon (BALLOONS) single click
         if (Application.Current.MainWindow.WindowState == WindowState.Minimized)
         {

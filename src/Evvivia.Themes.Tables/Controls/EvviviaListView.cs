@@ -160,7 +160,7 @@ namespace Evvivia.Themes.Tables.Controls {
             if (double.IsNaN(ActualWidth))
                 Measure(new Size(double.PositiveInfinity, double.PositiveInfinity));
 
-            var guiColumns = new List<GridViewColumn>();
+            var starColumns = new List<GridViewColumn>();
             double otherColumnsWidth = 0;
 
             // OfType skips plain GridViewColumns: they keep their own Width and are not counted in
@@ -174,7 +174,7 @@ namespace Evvivia.Themes.Tables.Controls {
                 // Star columns share the remaining width equally; the star factor is not used, so
                 // 2* gets the same share as 1*.
                 if (evviviaColumn.GridLength.IsStar) {
-                    guiColumns.Add(evviviaColumn);
+                    starColumns.Add(evviviaColumn);
                     continue;
                 }
 
@@ -187,18 +187,18 @@ namespace Evvivia.Themes.Tables.Controls {
             // Worked case: a width of 500 with one fixed 100 column, two star columns and one
             // collapsed column leaves 400 to share, 200 each.
             var starColumnsWidth = ActualWidth - otherColumnsWidth;
-            var avgColumnWidth = starColumnsWidth / guiColumns.Count;
+            var avgColumnWidth = starColumnsWidth / starColumns.Count;
 
             // Every star column but the last gets the average, and the last takes whatever width
             // is left, so the star columns together end exactly at ActualWidth.
-            foreach (var column in guiColumns.Take(guiColumns.Count - 1)) {
+            foreach (var column in starColumns.Take(starColumns.Count - 1)) {
                 column.Width = avgColumnWidth;
                 otherColumnsWidth += avgColumnWidth;
             }
 
             // With no star columns the list is empty, so Take yields nothing, lastColumn is null
             // and no further width is set.
-            var lastColumn = guiColumns.LastOrDefault();
+            var lastColumn = starColumns.LastOrDefault();
             if (lastColumn != null) lastColumn.Width = ActualWidth - otherColumnsWidth;
         }
         #endregion

@@ -154,8 +154,8 @@ public class ConnectionLabel : Control
         // WPF raises this callback only when the value actually changes, so setting true twice
         // neither restarts nor resets the count.
         if (d is ConnectionLabel connectionLabel &&
-            e.NewValue is bool isEnabled)
-            connectionLabel.OnIsConnectedPropertyChanged(isEnabled);
+            e.NewValue is bool isConnected)
+            connectionLabel.OnIsConnectedPropertyChanged(isConnected);
     }
 
     private void OnIsConnectedPropertyChanged(bool isConnected)

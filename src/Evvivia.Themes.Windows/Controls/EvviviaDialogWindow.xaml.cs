@@ -27,7 +27,7 @@ namespace Evvivia.Themes.Windows.Controls {
         /// </summary>
         public IDialogResult Result { get; set; }
 
-        #region Explicit IDialogWindow interface implemetation
+        #region Explicit IDialogWindow interface implementation
 
         object IDialogWindow.Content {
             get => Content;
