@@ -47,9 +47,7 @@ public class KillswitchService : IKillswitchService
         var query = new ObjectQuery(NetworkAdaptersQuery);
         using var searcher = new ManagementObjectSearcher(query);
 
-        var collection = searcher.Get();
-
-        return collection;
+        return searcher.Get();
     }
 
     /// <summary>

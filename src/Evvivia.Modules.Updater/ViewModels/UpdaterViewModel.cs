@@ -133,7 +133,7 @@ namespace Evvivia.Modules.Updater.ViewModels
         {
             if(e.Error != null)
             {
-                Log.Error(e.Error, $"An error occurred while downloading the newest update");
+                Log.Error(e.Error, "An error occurred while downloading the newest update");
 
                 await _dialogService.ShowErrorMessageBox("Unable to download latest update. Please manually download the update from the dashboard. Check log for more info.");
 

@@ -124,7 +124,7 @@ public class LoginViewModel : ValidationViewModelBase
         {
             CanUserLogin = false;
             // The response is not inspected, so success means only that the call did not throw.
-            var response = await _authorizationService.Login(Email, Password);
+            await _authorizationService.Login(Email, Password);
 
             // Clears any message left over from an earlier failed attempt.
             _errorService.HideError();

@@ -51,8 +51,8 @@ namespace Evvivia.Themes.Tables.Controls {
             // Base selection handling runs first; then the press's original source, the innermost
             // element hit, decides the text.
             base.OnMouseLeftButtonDown(e);
-            if (e.OriginalSource is ICopyable) {
-                SelectedCellText = (e.OriginalSource as ICopyable)?.CopyableText;
+            if (e.OriginalSource is ICopyable copyable) {
+                SelectedCellText = copyable.CopyableText;
             } else {
                 SelectedCellText = null;
             }
@@ -69,8 +69,8 @@ namespace Evvivia.Themes.Tables.Controls {
             }
 
             // Follows the same rule as the left button, even when base handling was skipped.
-            if (e.OriginalSource is ICopyable) {
-                SelectedCellText = (e.OriginalSource as ICopyable)?.CopyableText;
+            if (e.OriginalSource is ICopyable copyable) {
+                SelectedCellText = copyable.CopyableText;
             } else {
                 SelectedCellText = null;
             }
