@@ -331,9 +331,8 @@ public class OpenVpnManagerService : IOpenVpnManagerService
             _managementPort = 8000;
         }
 
-        var fullCredentialsPath = Path.Join(VpnConfiguration.DataDirectory, "credentials.acc");
         // Quoted: the path lies under the user's profile, whose name may hold a space.
-        var commandLine = $"--client --remote {server.ConHostname} {server.UdpPort} --management 127.0.0.1 {_managementPort} --auth-user-pass \"{fullCredentialsPath}\" --proto {protocolName} --ca data\\{server.Config}.ca --cert data\\{server.Config}.crt --key data\\{server.Config}.key";
+        var commandLine = $"--client --remote {server.ConHostname} {server.UdpPort} --management 127.0.0.1 {_managementPort} --auth-user-pass \"{VpnConfiguration.OpenVpnCredentialsFilePath}\" --proto {protocolName} --ca data\\{server.Config}.ca --cert data\\{server.Config}.crt --key data\\{server.Config}.key";
         // TLS stuff
         if (server.UsingTlsCrypt)
         {
